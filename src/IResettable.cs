@@ -1,0 +1,7 @@
+/// <summary>
+/// Single-method contract for resetting; ITypedEnumerator inherits it alongside the untyped cursor.
+/// </summary>
+internal interface IResettable
+{
+	void Reset();
+}
