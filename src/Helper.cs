@@ -71,6 +71,14 @@ static class MemoryAccess
 	}
 }
 
+/// <summary>
+/// Marks the MemoryAccess helpers as meant to be inlined; it carries no data.
+/// </summary>
+[AttributeUsage(AttributeTargets.Method)]
+sealed class InlineHintAttribute : Attribute
+{
+}
+
 public sealed partial class TextInputFilter
 {
 	[DllImport("user32.dll")]
@@ -81,6 +89,13 @@ public sealed partial class TextInputFilter
 
 	[DllImport("user32.dll")]
 	private static extern uint MapVirtualKey(uint uCode, VirtualKeyMapType uMapType);
+
+	/// <summary>
+	/// The uMapType argument of MapVirtualKey, a Win32 UINT; GetCharFromKey passes 0.
+	/// </summary>
+	private enum VirtualKeyMapType : uint
+	{
+	}
 
 	/// <summary>
 	/// Uses the current keyboard state, so modifiers count: Shift+2 on a US layout yields '@'

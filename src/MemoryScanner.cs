@@ -881,4 +881,28 @@ public sealed partial class MemoryScanner
 
         public int Reserved;
     }
+
+    /// <summary>
+    /// Win32's page protection flags, as held in MEMORY_BASIC_INFORMATION64.
+    /// </summary>
+    public enum MemoryProtection : uint
+    {
+        ReadWrite = 0x04,
+        WriteCopy = 0x08
+    }
+
+    /// <summary>
+    /// Win32's region state, as held in MEMORY_BASIC_INFORMATION64.
+    /// </summary>
+    public enum MemoryState : uint
+    {
+        Commit = 0x1000
+    }
+
+    /// <summary>
+    /// Win32's region type, as held in MEMORY_BASIC_INFORMATION64.
+    /// </summary>
+    public enum MemoryType : uint
+    {
+    }
 }
