@@ -710,7 +710,6 @@ public sealed partial class MemoryScanner
                     if (j == 0)
                     {
                         yield return i;
-                        i += pattern.Length - 1;
                         break;
                     }
 
