@@ -93,7 +93,7 @@ public sealed partial class MemoryScanner
     /// <summary>
     /// Implements a Horspool search. It compares the pattern right to left against each window and,
     /// on a mismatch, shifts by the skip distance of the data byte under the pattern's last
-    /// position. It returns the offset of the first match, or IntPtr.Zero when the data is shorter
+    /// position. It returns the offset of the first match, or -1 when the data is shorter
     /// than the pattern or no window matches.
     /// </summary>
     protected IntPtr FindPattern(byte[] data, byte[] pattern)
@@ -140,7 +140,7 @@ public sealed partial class MemoryScanner
             position += skipTable[(int)data[position + last]];
         }
 
-        return IntPtr.Zero;
+        return new IntPtr(-1);
     }
 
     /// <summary>
@@ -177,7 +177,7 @@ public sealed partial class MemoryScanner
             // The region-relative offset is widened through Int64 so it can be added to the 64-bit
             // base address.
             ulong offset = (ulong)FindPattern(buffer, pattern).ToInt64();
-            if (offset != 0)
+            if (offset != ulong.MaxValue)
                 return GetRegions()[i].BaseAddress + offset;
         }
 
@@ -225,8 +225,7 @@ public sealed partial class MemoryScanner
     }
 
     /// <summary>
-    /// Same flow as the text overload, but the exact bytes are matched with FindPattern. An offset
-    /// of 0 is not recorded as a hit.
+    /// Same flow as the text overload, but the exact bytes are matched with FindPattern.
     /// </summary>
     public List<UIntPtr> FindAll(byte[] pattern)
     {
@@ -246,7 +245,7 @@ public sealed partial class MemoryScanner
             ReadProcessMemory(process.Handle, region.BaseAddress, buffer, (ulong)buffer.Length, 0);
             IntPtr found = FindPattern(buffer, pattern);
             ulong offset = (ulong)found.ToInt64();
-            if (offset != 0)
+            if (offset != ulong.MaxValue)
                 results.Add((UIntPtr)(region.BaseAddress + offset));
         });
 
@@ -295,7 +294,7 @@ public sealed partial class MemoryScanner
         LoadRegions(process.Handle);
         results = new System.Collections.Concurrent.ConcurrentBag<UIntPtr>();
         List<List<MemoryRegion>> chunks = SplitList<MemoryRegion>(GetRegions(), 50);
-        int completedChunks = 1;
+        int completedChunks = 0;
         await System.Threading.Tasks.Task.Run(async () =>
         {
             foreach (List<MemoryRegion> chunk in chunks)
@@ -317,7 +316,7 @@ public sealed partial class MemoryScanner
                     });
                     // Each thread counts its batch as finished here, and the final polling loop
                     // compares this counter against the batch count.
-                    completedChunks++;
+                    System.Threading.Interlocked.Increment(ref completedChunks);
                 }, 1000).Start();
             }
         });
@@ -348,7 +347,7 @@ public sealed partial class MemoryScanner
         LoadRegions(process.Handle);
         results = new System.Collections.Concurrent.ConcurrentBag<UIntPtr>();
         List<List<MemoryRegion>> chunks = SplitList<MemoryRegion>(GetRegions(), 50);
-        int completedChunks = 1;
+        int completedChunks = 0;
         await System.Threading.Tasks.Task.Run(async () =>
         {
             foreach (List<MemoryRegion> chunk in chunks)
@@ -364,10 +363,10 @@ public sealed partial class MemoryScanner
                         IntPtr found = FindPattern(buffer, pattern);
                         ulong offset = (ulong)found.ToInt64();
 
-                        if (offset != 0)
+                        if (offset != ulong.MaxValue)
                             results.Add((UIntPtr)(region.BaseAddress + offset));
                     });
-                    completedChunks++;
+                    System.Threading.Interlocked.Increment(ref completedChunks);
                 }, 1000).Start();
             }
         });
@@ -396,7 +395,7 @@ public sealed partial class MemoryScanner
         LoadRegions(process.Handle);
         results = new System.Collections.Concurrent.ConcurrentBag<UIntPtr>();
         List<List<MemoryRegion>> chunks = SplitList<MemoryRegion>(GetRegions(), 50);
-        int completedChunks = 1;
+        int completedChunks = 0;
         await System.Threading.Tasks.Task.Run(async () =>
         {
             foreach (List<MemoryRegion> chunk in chunks)
@@ -420,7 +419,7 @@ public sealed partial class MemoryScanner
                         // address.
                         offsets.ForEach(offset => results.Add((UIntPtr)(region.BaseAddress + (uint)offset)));
                     });
-                    completedChunks++;
+                    System.Threading.Interlocked.Increment(ref completedChunks);
                 }, 1000).Start();
             }
         });
