@@ -74,7 +74,6 @@ static class MemoryAccess
 /// <summary>
 /// Marks the MemoryAccess helpers as meant to be inlined; it carries no data.
 /// </summary>
-[AttributeUsage(AttributeTargets.Method)]
 sealed class InlineHintAttribute : Attribute
 {
 }
