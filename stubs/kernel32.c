@@ -140,22 +140,21 @@ static int find_key(Ini *ini, int header, const char *key)
 	return -1;
 }
 
-/* Copies the key's value, or the default when the key is missing, and frees the lines. */
-static uint32_t copy_value(Ini *ini, const char *section, const char *key, const char *defaultValue, char *buffer, uint32_t size)
+/* Copies the key's value, or the default when the key is missing; returns the count copied. */
+uint32_t GetPrivateProfileStringA(const char *section, const char *key, const char *defaultValue, char *buffer, uint32_t size, const char *path)
 {
-	int k = find_key(ini, find_section(ini, section), key);
+	Ini ini;
+	int k;
 	const char *value = defaultValue ? defaultValue : "";
 	size_t length;
 
+	ini_load(&ini, path);
+	k = find_key(&ini, find_section(&ini, section), key);
 	if (k >= 0)
-	{
-		value = skip_blanks(strchr(ini->line[k], '=') + 1);
-		length = strlen(value);
-		while (length > 0 && (value[length - 1] == ' ' || value[length - 1] == '\t'))
-			length--;
-	}
-	else
-		length = strlen(value);
+		value = skip_blanks(strchr(ini.line[k], '=') + 1);
+	length = strlen(value);
+	while (k >= 0 && length > 0 && (value[length - 1] == ' ' || value[length - 1] == '\t'))
+		length--;
 	if (length >= size)
 		length = size ? size - 1 : 0;
 	if (size)
@@ -163,31 +162,23 @@ static uint32_t copy_value(Ini *ini, const char *section, const char *key, const
 		memcpy(buffer, value, length);
 		buffer[length] = 0;
 	}
-	ini_free(ini);
+	ini_free(&ini);
 	return length;
-}
-
-uint32_t GetPrivateProfileStringA(const char *section, const char *key, const char *defaultValue, char *buffer, uint32_t size, const char *path)
-{
-	Ini ini;
-	ini_load(&ini, path);
-	return copy_value(&ini, section, key, defaultValue, buffer, size);
 }
 
 /* The value's leading integer, or defaultValue when the key is missing. */
 uint32_t GetPrivateProfileIntA(const char *section, const char *key, int32_t defaultValue, const char *path)
 {
 	Ini ini;
-	char value[64];
+	int k;
+	int32_t value = defaultValue;
 
 	ini_load(&ini, path);
-	if (find_key(&ini, find_section(&ini, section), key) < 0)
-	{
-		ini_free(&ini);
-		return defaultValue;
-	}
-	copy_value(&ini, section, key, NULL, value, sizeof value);
-	return (int32_t)strtol(value, NULL, 10);
+	k = find_key(&ini, find_section(&ini, section), key);
+	if (k >= 0)
+		value = (int32_t)strtol(strchr(ini.line[k], '=') + 1, NULL, 10);
+	ini_free(&ini);
+	return value;
 }
 
 static char *key_line(const char *key, const char *value)
