@@ -147,9 +147,10 @@ public sealed partial class TextInputFilter
 			// filtering.
 			result = result.Substring(0, result.Length > 11 ? 11 : result.Length);
 
-			// The first pattern skips the first character; the second pattern then runs over the
-			// whole result.
-			result = result.Substring(0, 1) + Regex.Replace(result.Substring(1), StringLookup.gg(30590109), string.Empty);
+			// The first pattern skips the first character, and an empty paste has none to skip; the
+			// second pattern then runs over the whole result.
+			if (result.Length > 0)
+				result = result.Substring(0, 1) + Regex.Replace(result.Substring(1), StringLookup.gg(30590109), string.Empty);
 			result = Regex.Replace(result, StringLookup.gg(30590127), string.Empty);
 
 			DataObject dataObject = new DataObject();
