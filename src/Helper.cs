@@ -192,6 +192,8 @@ public sealed partial class TextInputFilter
 	
 	public static void AttachTextPasteFilter(object sender, KeyEventArgs e)
 	{
+		// Removing first keeps one handler per box however many keys are pressed.
+		DataObject.RemovePastingHandler((DependencyObject)sender, new DataObjectPastingEventHandler(HundredMbCheckPasteEventHandler));
 		DataObject.AddPastingHandler((DependencyObject)sender, new DataObjectPastingEventHandler(HundredMbCheckPasteEventHandler));
 
 		// A key that produces no character keeps the space default, which is neither a control
@@ -204,6 +206,7 @@ public sealed partial class TextInputFilter
 
 	public static void AttachDigitPasteFilter(object sender, KeyEventArgs e)
 	{
+		DataObject.RemovePastingHandler((DependencyObject)sender, new DataObjectPastingEventHandler(PercentsCheckPasteEventHandler));
 		DataObject.AddPastingHandler((DependencyObject)sender, new DataObjectPastingEventHandler(PercentsCheckPasteEventHandler));
 
 		bool numberIsValid = (!Char.IsControl(GetCharFromKey(e.Key)) && !Char.IsDigit(GetCharFromKey(e.Key)));
