@@ -334,8 +334,8 @@ internal sealed class IniFile
 	/// The API fills the buffer with names that each end in a null character, followed by trailing
 	/// nulls. Trim(new char[1]) strips '\0' from both ends, and Split(new char[1]) splits on '\0'.
 	/// For example, "A\0B\0\0…" becomes "A\0B" and then ["A","B"]. A file with no sections gives a
-	/// list holding one empty string. ASCII decoding turns bytes above 127 into '?'. Any exception
-	/// returns null.
+	/// list holding one empty string. The bytes are decoded with the system ANSI code page, which the
+	/// "A" functions write in. Any exception returns null.
 	/// </summary>
 	public System.Collections.ArrayList GetSectionNames()
 	{
@@ -345,7 +345,7 @@ internal sealed class IniFile
 		{
 			buffer = new System.Byte[32768];
 			GetPrivateProfileSectionNames(buffer, 32768, GetFilePath());
-			System.Collections.ArrayList result = new System.Collections.ArrayList(System.Text.Encoding.ASCII.GetString(buffer).Trim(new char[1]).Split(new char[1]));
+			System.Collections.ArrayList result = new System.Collections.ArrayList(System.Text.Encoding.Default.GetString(buffer).Trim(new char[1]).Split(new char[1]));
 			return result;
 		}
 		catch
