@@ -15,8 +15,8 @@ using System.Linq;
 public sealed partial class MemoryScanner
 {
     /// <summary>
-    /// Only the id is kept; every search looks the process up again with Process.GetProcessById and
-    /// uses that object's handle.
+    /// Only the id is kept; every search looks the process up again with Process.GetProcessById,
+    /// uses that object's handle and disposes the object when the search returns.
     /// </summary>
     protected uint ProcessId;
 
@@ -149,7 +149,7 @@ public sealed partial class MemoryScanner
     /// </summary>
     public ulong FindFirstAddress(byte[] pattern)
     {
-        System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
+        using System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
 
         if (process.Id == 0)
             return 0;
@@ -192,7 +192,7 @@ public sealed partial class MemoryScanner
     public List<UIntPtr> FindAll(string pattern)
     {
         PatternParser.PatternByte[] parsed = PatternParser.ParsePattern(pattern);
-        System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
+        using System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
 
         if (process.Id == 0)
             return new List<UIntPtr> { UIntPtr.Zero };
@@ -229,7 +229,7 @@ public sealed partial class MemoryScanner
     /// </summary>
     public List<UIntPtr> FindAll(byte[] pattern)
     {
-        System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
+        using System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
 
         if (process.Id == 0)
             return new List<UIntPtr> { UIntPtr.Zero };
@@ -285,7 +285,7 @@ public sealed partial class MemoryScanner
     public async System.Threading.Tasks.Task<List<UIntPtr>> FindAllAsync(string pattern)
     {
         PatternParser.PatternByte[] parsed = PatternParser.ParsePattern(pattern);
-        System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
+        using System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
 
         if (process.Id == 0)
             return new List<UIntPtr> { UIntPtr.Zero };
@@ -338,7 +338,7 @@ public sealed partial class MemoryScanner
     /// </summary>
     public async System.Threading.Tasks.Task<List<UIntPtr>> FindAllAsync(byte[] pattern)
     {
-        System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
+        using System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
 
         if (process.Id == 0)
             return new List<UIntPtr> { UIntPtr.Zero };
@@ -386,7 +386,7 @@ public sealed partial class MemoryScanner
     /// </summary>
     public async System.Threading.Tasks.Task<List<UIntPtr>> FindAllBytesAsync(byte[] pattern)
     {
-        System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
+        using System.Diagnostics.Process process = System.Diagnostics.Process.GetProcessById((int)ProcessId);
 
         if (process.Id == 0)
             return new List<UIntPtr> { UIntPtr.Zero };
