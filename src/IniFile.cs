@@ -41,8 +41,7 @@ internal sealed class IniFile
 
 	public System.String GetFilePath()
 	{
-		System.String result = filePath;
-		return result;
+		return filePath;
 	}
 
 	public void SetFilePath(System.String path)
@@ -52,8 +51,7 @@ internal sealed class IniFile
 
 	public System.String GetSection()
 	{
-		System.String result = section;
-		return result;
+		return section;
 	}
 
 	public void SetSection(System.String name)
@@ -67,26 +65,22 @@ internal sealed class IniFile
 	/// </summary>
 	public int ReadInt(System.String sectionName, System.String key, int defaultValue)
 	{
-		int result = GetPrivateProfileInt(sectionName, key, defaultValue, GetFilePath());
-		return result;
+		return GetPrivateProfileInt(sectionName, key, defaultValue, GetFilePath());
 	}
 
 	public int ReadInt(System.String sectionName, System.String key)
 	{
-		int result = ReadInt(sectionName, key, 0);
-		return result;
+		return ReadInt(sectionName, key, 0);
 	}
 
 	public int ReadInt(System.String key, int defaultValue)
 	{
-		int result = ReadInt(GetSection(), key, defaultValue);
-		return result;
+		return ReadInt(GetSection(), key, defaultValue);
 	}
 
 	public int ReadInt(System.String key)
 	{
-		int result = ReadInt(key, 0);
-		return result;
+		return ReadInt(key, 0);
 	}
 
 	/// <summary>
@@ -98,20 +92,17 @@ internal sealed class IniFile
 	{
 		System.Text.StringBuilder buffer = new System.Text.StringBuilder(32768);
 		GetPrivateProfileString(sectionName, key, defaultValue, buffer, 32768, GetFilePath());
-		System.String result = buffer.ToString();
-		return result;
+		return buffer.ToString();
 	}
 
 	public System.String ReadString(System.String sectionName, System.String key)
 	{
-		System.String result = ReadString(sectionName, key, System.String.Empty);
-		return result;
+		return ReadString(sectionName, key, System.String.Empty);
 	}
 
 	public System.String ReadString(System.String key)
 	{
-		System.String result = ReadString(GetSection(), key);
-		return result;
+		return ReadString(GetSection(), key);
 	}
 
 	/// <summary>
@@ -121,26 +112,22 @@ internal sealed class IniFile
 	/// </summary>
 	public System.Int64 ReadLong(System.String sectionName, System.String key, System.Int64 defaultValue)
 	{
-		System.Int64 result = System.Int64.Parse(ReadString(sectionName, key, defaultValue.ToString()));
-		return result;
+		return System.Int64.Parse(ReadString(sectionName, key, defaultValue.ToString()));
 	}
 
 	public System.Int64 ReadLong(System.String sectionName, System.String key)
 	{
-		System.Int64 result = ReadLong(sectionName, key, 0L);
-		return result;
+		return ReadLong(sectionName, key, 0L);
 	}
 
 	public System.Int64 ReadLong(System.String key, System.Int64 defaultValue)
 	{
-		System.Int64 result = ReadLong(GetSection(), key, defaultValue);
-		return result;
+		return ReadLong(GetSection(), key, defaultValue);
 	}
 
 	public System.Int64 ReadLong(System.String key)
 	{
-		System.Int64 result = ReadLong(key, 0L);
-		return result;
+		return ReadLong(key, 0L);
 	}
 
 	/// <summary>
@@ -151,8 +138,7 @@ internal sealed class IniFile
 	{
 		try
 		{
-			System.Byte[] result = System.Convert.FromBase64String(ReadString(sectionName, key));
-			return result;
+			return System.Convert.FromBase64String(ReadString(sectionName, key));
 		}
 		catch
 		{
@@ -163,8 +149,7 @@ internal sealed class IniFile
 
 	public System.Byte[] ReadBytes(System.String key)
 	{
-		System.Byte[] result = ReadBytes(GetSection(), key);
-		return result;
+		return ReadBytes(GetSection(), key);
 	}
 
 	/// <summary>
@@ -173,26 +158,22 @@ internal sealed class IniFile
 	/// </summary>
 	public System.Boolean ReadBool(System.String sectionName, System.String key, System.Boolean defaultValue)
 	{
-		System.Boolean result = System.Boolean.Parse(ReadString(sectionName, key, defaultValue.ToString()));
-		return result;
+		return System.Boolean.Parse(ReadString(sectionName, key, defaultValue.ToString()));
 	}
 
 	public System.Boolean ReadBool(System.String sectionName, System.String key)
 	{
-		System.Boolean result = ReadBool(sectionName, key, false);
-		return result;
+		return ReadBool(sectionName, key, false);
 	}
 
 	public System.Boolean ReadBool(System.String key, System.Boolean defaultValue)
 	{
-		System.Boolean result = ReadBool(GetSection(), key, defaultValue);
-		return result;
+		return ReadBool(GetSection(), key, defaultValue);
 	}
 
 	public System.Boolean ReadBool(System.String key)
 	{
-		System.Boolean result = ReadBool(GetSection(), key);
-		return result;
+		return ReadBool(GetSection(), key);
 	}
 
 	/// <summary>
@@ -200,14 +181,12 @@ internal sealed class IniFile
 	/// </summary>
 	public System.Boolean Write(System.String sectionName, System.String key, System.Int32 value)
 	{
-		System.Boolean result = Write(sectionName, key, value.ToString());
-		return result;
+		return Write(sectionName, key, value.ToString());
 	}
 
 	public System.Boolean Write(System.String key, System.Int32 value)
 	{
-		System.Boolean result = Write(GetSection(), key, value);
-		return result;
+		return Write(GetSection(), key, value);
 	}
 
 	/// <summary>
@@ -215,26 +194,22 @@ internal sealed class IniFile
 	/// </summary>
 	public System.Boolean Write(System.String sectionName, System.String key, System.String value)
 	{
-		System.Boolean result = WritePrivateProfileString(sectionName, key, value, GetFilePath()) != 0;
-		return result;
+		return WritePrivateProfileString(sectionName, key, value, GetFilePath()) != 0;
 	}
 
 	public System.Boolean Write(System.String key, System.String value)
 	{
-		System.Boolean result = Write(GetSection(), key, value);
-		return result;
+		return Write(GetSection(), key, value);
 	}
 
 	public System.Boolean Write(System.String sectionName, System.String key, System.Int64 value)
 	{
-		System.Boolean result = Write(sectionName, key, value.ToString());
-		return result;
+		return Write(sectionName, key, value.ToString());
 	}
 
 	public System.Boolean Write(System.String key, System.Int64 value)
 	{
-		System.Boolean result = Write(GetSection(), key, value);
-		return result;
+		return Write(GetSection(), key, value);
 	}
 
 	/// <summary>
@@ -260,8 +235,7 @@ internal sealed class IniFile
 
 	public System.Boolean Write(System.String key, System.Byte[] value)
 	{
-		System.Boolean result = Write(GetSection(), key, value);
-		return result;
+		return Write(GetSection(), key, value);
 	}
 
 	/// <summary>
@@ -287,14 +261,12 @@ internal sealed class IniFile
 
 	public System.Boolean Write(System.String sectionName, System.String key, System.Boolean value)
 	{
-		System.Boolean result = Write(sectionName, key, value.ToString());
-		return result;
+		return Write(sectionName, key, value.ToString());
 	}
 
 	public System.Boolean Write(System.String key, System.Boolean value)
 	{
-		System.Boolean result = Write(GetSection(), key, value);
-		return result;
+		return Write(GetSection(), key, value);
 	}
 
 	/// <summary>
@@ -302,14 +274,12 @@ internal sealed class IniFile
 	/// </summary>
 	public System.Boolean DeleteKey(System.String sectionName, System.String key)
 	{
-		System.Boolean result = WritePrivateProfileString(sectionName, key, null, GetFilePath()) != 0;
-		return result;
+		return WritePrivateProfileString(sectionName, key, null, GetFilePath()) != 0;
 	}
 
 	public System.Boolean DeleteKey(System.String key)
 	{
-		System.Boolean result = WritePrivateProfileString(GetSection(), key, null, GetFilePath()) != 0;
-		return result;
+		return WritePrivateProfileString(GetSection(), key, null, GetFilePath()) != 0;
 	}
 
 	/// <summary>
@@ -317,8 +287,7 @@ internal sealed class IniFile
 	/// </summary>
 	public System.Boolean WriteSection(System.String sectionName, System.String data)
 	{
-		System.Boolean result = WritePrivateProfileSection(sectionName, data, GetFilePath()) != 0;
-		return result;
+		return WritePrivateProfileSection(sectionName, data, GetFilePath()) != 0;
 	}
 
 	/// <summary>
@@ -326,8 +295,7 @@ internal sealed class IniFile
 	/// </summary>
 	public System.Boolean DeleteSection(System.String sectionName)
 	{
-		System.Boolean result = WritePrivateProfileSection(sectionName, null, GetFilePath()) != 0;
-		return result;
+		return WritePrivateProfileSection(sectionName, null, GetFilePath()) != 0;
 	}
 
 	/// <summary>
@@ -345,8 +313,7 @@ internal sealed class IniFile
 		{
 			buffer = new System.Byte[32768];
 			GetPrivateProfileSectionNames(buffer, 32768, GetFilePath());
-			System.Collections.ArrayList result = new System.Collections.ArrayList(System.Text.Encoding.Default.GetString(buffer).Trim(new char[1]).Split(new char[1]));
-			return result;
+			return new System.Collections.ArrayList(System.Text.Encoding.Default.GetString(buffer).Trim(new char[1]).Split(new char[1]));
 		}
 		catch
 		{
