@@ -67,7 +67,7 @@ static class MemoryAccess
 	[InlineHint]
 	public static T CastToClass<T>(object obj) where T : class
 	{
-		return (T)((object)obj);
+		return (T)obj;
 	}
 }
 
@@ -139,9 +139,7 @@ public sealed partial class TextInputFilter
 
 		if (textIsValid)
 		{
-			string text = e.DataObject.GetData(typeof(string)) as string;
-
-			string result = text;
+			string result = e.DataObject.GetData(typeof(string)) as string;
 
 			// Keeps at most 11 characters, so a 15-character paste is cut to its first 11 before
 			// filtering.
@@ -170,9 +168,7 @@ public sealed partial class TextInputFilter
 
 		if (textIsValid)
 		{
-			string text = e.DataObject.GetData(typeof(string)) as string;
-
-			string result = text;
+			string result = e.DataObject.GetData(typeof(string)) as string;
 
 			// Caps the paste at 10 characters and applies a single pattern to all of them.
 			result = result.Substring(0, result.Length > 10 ? 10 : result.Length);
@@ -198,9 +194,9 @@ public sealed partial class TextInputFilter
 
 		// A key that produces no character keeps the space default, which is neither a control
 		// character nor a digit, so it is swallowed just as letters are.
-		bool numberIsValid = (!Char.IsControl(GetCharFromKey(e.Key)) && !Char.IsDigit(GetCharFromKey(e.Key)));
+		bool numberIsInvalid = (!Char.IsControl(GetCharFromKey(e.Key)) && !Char.IsDigit(GetCharFromKey(e.Key)));
 
-		if (numberIsValid)
+		if (numberIsInvalid)
 			e.Handled = true;
 	}
 
@@ -209,9 +205,9 @@ public sealed partial class TextInputFilter
 		DataObject.RemovePastingHandler((DependencyObject)sender, new DataObjectPastingEventHandler(PercentsCheckPasteEventHandler));
 		DataObject.AddPastingHandler((DependencyObject)sender, new DataObjectPastingEventHandler(PercentsCheckPasteEventHandler));
 
-		bool numberIsValid = (!Char.IsControl(GetCharFromKey(e.Key)) && !Char.IsDigit(GetCharFromKey(e.Key)));
+		bool numberIsInvalid = (!Char.IsControl(GetCharFromKey(e.Key)) && !Char.IsDigit(GetCharFromKey(e.Key)));
 
-		if (numberIsValid)
+		if (numberIsInvalid)
 			e.Handled = true;
 	}
 
