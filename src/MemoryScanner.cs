@@ -119,7 +119,7 @@ public sealed partial class MemoryScanner
         // BB CC, last is 2, AA gets 2, BB gets 1 and every other byte keeps 3.
         while (index < last)
         {
-            skipTable[(int)pattern[index]] = last - index;
+            skipTable[pattern[index]] = last - index;
             index++;
         }
 
@@ -137,7 +137,7 @@ public sealed partial class MemoryScanner
             // The shift depends only on the data byte aligned with the pattern's last position,
             // wherever the mismatch happened. A BB there moves the window 1 byte in the example
             // above.
-            position += skipTable[(int)data[position + last]];
+            position += skipTable[data[position + last]];
         }
 
         return new IntPtr(-1);
@@ -243,8 +243,7 @@ public sealed partial class MemoryScanner
             try { buffer = new byte[region.RegionSize]; } catch (Exception) { }
 
             ReadProcessMemory(process.Handle, region.BaseAddress, buffer, (ulong)buffer.Length, 0);
-            IntPtr found = FindPattern(buffer, pattern);
-            ulong offset = (ulong)found.ToInt64();
+            ulong offset = (ulong)FindPattern(buffer, pattern).ToInt64();
             if (offset != ulong.MaxValue)
                 results.Add((UIntPtr)(region.BaseAddress + offset));
         });
@@ -308,10 +307,7 @@ public sealed partial class MemoryScanner
                         try { buffer = new byte[region.RegionSize]; } catch (Exception) { }
                         ReadProcessMemory(process.Handle, region.BaseAddress, buffer, (ulong)buffer.Length, 0);
 
-                        long offset;
-                        bool found = PatternParser.FindMatch(buffer, parsed, out offset, 0);
-
-                        if (found)
+                        if (PatternParser.FindMatch(buffer, parsed, out long offset, 0))
                             results.Add((UIntPtr)(region.BaseAddress + (ulong)offset));
                     });
                     // Each thread counts its batch as finished here, and the final polling loop
@@ -360,8 +356,7 @@ public sealed partial class MemoryScanner
                         try { buffer = new byte[region.RegionSize]; } catch (Exception) { }
                         ReadProcessMemory(process.Handle, region.BaseAddress, buffer, (ulong)buffer.Length, 0);
 
-                        IntPtr found = FindPattern(buffer, pattern);
-                        ulong offset = (ulong)found.ToInt64();
+                        ulong offset = (ulong)FindPattern(buffer, pattern).ToInt64();
 
                         if (offset != ulong.MaxValue)
                             results.Add((UIntPtr)(region.BaseAddress + offset));
@@ -465,7 +460,7 @@ public sealed partial class MemoryScanner
             if (c >= '0' && c <= '9')
                 return c - '0';
             if (c >= 'A' && c <= 'F')
-                return c - 65 + 10;
+                return c - 'A' + 10;
             if (c >= 'a' && c <= 'f')
                 return c - 'a' + 10;
             return -1;
@@ -541,9 +536,7 @@ public sealed partial class MemoryScanner
         /// </summary>
         public static bool Matches(byte[] data, PatternByte[] pattern)
         {
-            long offset;
-            bool found = FindMatch(data, pattern, out offset, 0);
-            return found;
+            return FindMatch(data, pattern, out long offset, 0);
         }
 
         /// <summary>
