@@ -24,13 +24,13 @@ namespace App.Forms
 			if (e.Delta > 0)
 			{
 				if (i > 0)
-					(sender as System.Windows.Controls.ComboBox).SelectedIndex = i -= 1;
+					(sender as System.Windows.Controls.ComboBox).SelectedIndex = i - 1;
 
 			}
 			else if (e.Delta < 0)
 			{
 				if (i < (sender as System.Windows.Controls.ComboBox).Items.Count - 1)
-					(sender as System.Windows.Controls.ComboBox).SelectedIndex = i += 1;
+					(sender as System.Windows.Controls.ComboBox).SelectedIndex = i + 1;
 			}
 		}
 
