@@ -1,11 +1,11 @@
 /*
- * Typed cursor that combines the untyped cursor with Reset; its new Current returns T0 and hides
+ * Typed cursor that combines the untyped cursor with Reset; its new Current returns T and hides
  * the object-returning Current.
  */
 using System.Runtime.CompilerServices;
 
-internal interface ITypedEnumerator<T0> : IEnumeratorCore, IResettable
+internal interface ITypedEnumerator<T> : IEnumeratorCore, IResettable
 {
 	[SpecialName]
-	new T0 Current();
+	new T Current();
 }

@@ -2,7 +2,7 @@
 /// Typed sequence whose GetEnumerator returns a typed cursor, while still exposing the untyped
 /// GetEnumerator2 through IIterable.
 /// </summary>
-internal interface ITypedIterable<T0> : IIterable
+internal interface ITypedIterable<T> : IIterable
 {
-	ITypedEnumerator<T0> GetEnumerator();
+	ITypedEnumerator<T> GetEnumerator();
 }
